@@ -1,0 +1,56 @@
+using RimWorld;
+using System.Collections.Generic;
+using UnityEngine;
+using Verse;
+
+namespace ConveyorBelt_CS
+{
+	public partial class CB_ItemHandler
+	{
+
+        public CB_ItemHandler()
+		{
+		}
+
+		public IntVec3 GetTarget(IntVec3 OriginalPosition, Rot4 facingdirection)
+        {
+			IntVec3 intVec = new IntVec3();
+
+			// Rot4.AsVector2 gives a unit step, so the target is the adjacent cell; e.g. (10,0,5)
+			// facing East (1,0) gives (11,0,5).
+			intVec.z += (int)(OriginalPosition.z + facingdirection.AsVector2.y);
+			intVec.y += OriginalPosition.y;
+			intVec.x += (int)(OriginalPosition.x + facingdirection.AsVector2.x);
+
+			return intVec;
+		}
+
+		public bool TryMoveObjeect(IntVec3 OriginalPosition, IntVec3 targetPosition, Map map)
+		{
+            bool move = false;
+
+			if (!GetLocationIsOccupied(map, targetPosition))
+			{
+				IEnumerable<Thing> list2 = map.thingGrid.ThingsAt(OriginalPosition);
+
+				foreach (Thing thing in list2)
+				{
+
+					// Only loose things move: buildings, pawns and attachments stay put, so the
+					// belt never carries itself or walls.
+					if (thing.def.category != ThingCategory.Building && thing.def.category != ThingCategory.Pawn && thing.def.category != ThingCategory.Attachment)
+					{
+						thing.DeSpawn(DestroyMode.Vanish);
+						move = GenPlace.TryPlaceThing(thing, targetPosition, map, ThingPlaceMode.Direct);
+                        // If direct placement fails the item goes back onto its own cell, so a
+                        // failed move does not leave it despawned.
+                        if(!move) GenPlace.TryPlaceThing(thing, OriginalPosition, map, ThingPlaceMode.Direct);
+					}
+				}
+			}
+            // Reports only the last eligible thing handled, so an earlier success can be masked by
+            // a later failure.
+            return move;
+		}
+	}
+}
