@@ -1,5 +1,6 @@
 using RimWorld;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Verse;
 
@@ -51,6 +52,13 @@ namespace ConveyorBelt_CS
             // Reports only the last eligible thing handled, so an earlier success can be masked by
             // a later failure.
             return move;
+		}
+
+		private bool GetLocationIsOccupied(Map map, IntVec3 targetPosition)
+		{
+			// Occupied only by a thing of the kind TryMoveObjeect carries, so the next belt's own
+			// building does not block and belts chain.
+			return map.thingGrid.ThingsAt(targetPosition).Any((Thing thing) => thing.def.category != ThingCategory.Building && thing.def.category != ThingCategory.Pawn && thing.def.category != ThingCategory.Attachment);
 		}
 	}
 }
