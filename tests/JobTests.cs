@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using RimWorld;
 using UnityEngine;
 using Verse;
@@ -14,6 +15,7 @@ namespace ConveyorBelt.Tests
 
 		public JobTests()
 		{
+			Assembly.Load("ConveyorBelt");
 			LoadedModManager.LoadMod(Path.GetFullPath("../../../..", AppContext.BaseDirectory));
 		}
 
