@@ -32,14 +32,14 @@ namespace ConveyorBelt_CS
 
 			if (!GetLocationIsOccupied(map, targetPosition))
 			{
-				IEnumerable<Thing> list2 = map.thingGrid.ThingsAt(OriginalPosition);
+				IEnumerable<Thing> list2 = map.thingGrid.ThingsAt(OriginalPosition).ToList();
 
 				foreach (Thing thing in list2)
 				{
 
-					// Only loose things move: buildings, pawns and attachments stay put, so the
-					// belt never carries itself or walls.
-					if (thing.def.category != ThingCategory.Building && thing.def.category != ThingCategory.Pawn && thing.def.category != ThingCategory.Attachment)
+					// Only loose items move: buildings, pawns, filth, plants and the rest stay put, so
+					// the belt never carries itself or walls.
+					if (thing.def.category == ThingCategory.Item)
 					{
 						thing.DeSpawn(DestroyMode.Vanish);
 						move = GenPlace.TryPlaceThing(thing, targetPosition, map, ThingPlaceMode.Direct);
@@ -56,9 +56,9 @@ namespace ConveyorBelt_CS
 
 		private bool GetLocationIsOccupied(Map map, IntVec3 targetPosition)
 		{
-			// Occupied only by a thing of the kind TryMoveObjeect carries, so the next belt's own
+			// Occupied only by an item, the kind TryMoveObjeect carries, so the next belt's own
 			// building does not block and belts chain.
-			return map.thingGrid.ThingsAt(targetPosition).Any((Thing thing) => thing.def.category != ThingCategory.Building && thing.def.category != ThingCategory.Pawn && thing.def.category != ThingCategory.Attachment);
+			return map.thingGrid.ThingsAt(targetPosition).Any((Thing thing) => thing.def.category == ThingCategory.Item);
 		}
 	}
 }
