@@ -31,7 +31,7 @@ namespace ConveyorBelt.Tests
 		{
 			Thing building = Place(ThingCategory.Building, 1, 1), pawn = Place(ThingCategory.Pawn, 1, 1), item = Place(ThingCategory.Item, 1, 1);
 			Place(ThingCategory.Building, 2, 1);
-			Assert.True(handler.TryMoveObjeect(new IntVec3(1, 0, 1), new IntVec3(2, 0, 1), map));
+			Assert.True(handler.TryMoveObject(new IntVec3(1, 0, 1), new IntVec3(2, 0, 1), map));
 			Assert.Equal(new IntVec3(2, 0, 1), item.Position);
 			Assert.Equal(new IntVec3(1, 0, 1), building.Position);
 			Assert.Equal(new IntVec3(1, 0, 1), pawn.Position);
@@ -42,7 +42,7 @@ namespace ConveyorBelt.Tests
 		{
 			Thing item = Place(ThingCategory.Item, 1, 1);
 			Place(ThingCategory.Item, 2, 1);
-			Assert.False(handler.TryMoveObjeect(new IntVec3(1, 0, 1), new IntVec3(2, 0, 1), map));
+			Assert.False(handler.TryMoveObject(new IntVec3(1, 0, 1), new IntVec3(2, 0, 1), map));
 			Assert.Equal(new IntVec3(1, 0, 1), item.Position);
 		}
 
@@ -50,7 +50,7 @@ namespace ConveyorBelt.Tests
 		public void ATargetOffTheMapLeavesTheItemOnItsCell()
 		{
 			Thing item = Place(ThingCategory.Item, 3, 1);
-			Assert.False(handler.TryMoveObjeect(new IntVec3(3, 0, 1), new IntVec3(4, 0, 1), map));
+			Assert.False(handler.TryMoveObject(new IntVec3(3, 0, 1), new IntVec3(4, 0, 1), map));
 			Assert.Equal(new IntVec3(3, 0, 1), item.Position);
 			Assert.Same(map, item.Map);
 		}

@@ -75,7 +75,7 @@ namespace ConveyorBelt
 				}
 				if (this.checkticksPrev >= this.maxcheckTicks)
 				{
-					this.handler.TryMoveObjeect(Position, targetpos, map);
+					this.handler.TryMoveObject(Position, targetpos, map);
 					this.checkticksPrev = 0;
 					// Returning skips the increment, so the counter restarts from zero after a
 					// move attempt.

@@ -63,7 +63,7 @@ namespace ConveyorBelt
                 {
 					spriteTime = SpriteCounter(spriteTime);
 					bool move = false;
-					move = handler.TryMoveObjeect(origpos, targetpos, map);
+					move = handler.TryMoveObject(origpos, targetpos, map);
                     ticksPrev = 0;
                     // The sound plays only when the last eligible item placed successfully, not on
                     // every cycle.

@@ -26,7 +26,7 @@ namespace ConveyorBelt_CS
 			return intVec;
 		}
 
-		public bool TryMoveObjeect(IntVec3 OriginalPosition, IntVec3 targetPosition, Map map)
+		public bool TryMoveObject(IntVec3 OriginalPosition, IntVec3 targetPosition, Map map)
 		{
             bool move = false;
 
@@ -56,7 +56,7 @@ namespace ConveyorBelt_CS
 
 		private bool GetLocationIsOccupied(Map map, IntVec3 targetPosition)
 		{
-			// Occupied only by an item, the kind TryMoveObjeect carries, so the next belt's own
+			// Occupied only by an item, the kind TryMoveObject carries, so the next belt's own
 			// building does not block and belts chain.
 			return map.thingGrid.ThingsAt(targetPosition).Any((Thing thing) => thing.def.category == ThingCategory.Item);
 		}
