@@ -94,11 +94,10 @@ namespace ConveyorBelt
 		{
             float num1 = this.def.graphicData.drawSize.x;
             Vector3 pos = this.DrawPos + Altitudes.AltIncVect;
-			Quaternion identity = Quaternion.identity;
             // Square scale from drawSize.x only; y is the vertical axis in RimWorld map space.
             Vector3 one = new Vector3(num1, 1f, num1);
 			Matrix4x4 result = default(Matrix4x4);
-			result.SetTRS(pos, identity, one);
+			result.SetTRS(pos, Quaternion.identity, one);
             return result;
         }
 
@@ -154,8 +153,7 @@ namespace ConveyorBelt
 				Log.Error("Collection cannot init: No textures found at path: " + subfolderPath);
 				// With no textures one placeholder frame is still added, keeping aniFrames nonzero
 				// so drawing and ticking proceed.
-				Graphic[] graphics = new Graphic[1] { BaseContent.BadGraphic };
-				this.matList.Add(graphics[0].MatSingle);
+				this.matList.Add(BaseContent.BadGraphic.MatSingle);
 				aniFrames++;
 			}
 			else

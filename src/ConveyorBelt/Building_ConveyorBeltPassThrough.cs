@@ -62,8 +62,7 @@ namespace ConveyorBelt
                 if (ticksPrev >= maxTickFrames)
                 {
 					spriteTime = SpriteCounter(spriteTime);
-					bool move = false;
-					move = handler.TryMoveObject(origpos, targetpos, map);
+					bool move = handler.TryMoveObject(origpos, targetpos, map);
                     ticksPrev = 0;
                     // The sound plays only when the last eligible item placed successfully, not on
                     // every cycle.
@@ -82,10 +81,9 @@ namespace ConveyorBelt
 		{
             float num1 = def.graphicData.drawSize.x;
             Vector3 pos = DrawPos + Altitudes.AltIncVect;
-			Quaternion identity = Quaternion.identity;
             Vector3 one = new Vector3(num1, 1f, num1);
 			Matrix4x4 result = default(Matrix4x4);
-			result.SetTRS(pos, identity, one);
+			result.SetTRS(pos, Quaternion.identity, one);
             return result;
         }
 
@@ -149,8 +147,7 @@ namespace ConveyorBelt
 				Log.Error("Collection cannot init: No textures found at path: " + subfolderPath);
                 // A missing folder still yields one placeholder frame so aniFrames becomes nonzero
                 // and the belt keeps working.
-                Graphic[] graphics = new Graphic[1] { BaseContent.BadGraphic };
-				this.matList.Add(graphics[0].MatSingle);
+				this.matList.Add(BaseContent.BadGraphic.MatSingle);
 				aniFrames++;
 			}
 			else

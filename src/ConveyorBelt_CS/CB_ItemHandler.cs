@@ -1,5 +1,4 @@
 using RimWorld;
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Verse;
@@ -32,9 +31,7 @@ namespace ConveyorBelt_CS
 
 			if (!GetLocationIsOccupied(map, targetPosition))
 			{
-				IEnumerable<Thing> list2 = map.thingGrid.ThingsAt(OriginalPosition).ToList();
-
-				foreach (Thing thing in list2)
+				foreach (Thing thing in map.thingGrid.ThingsAt(OriginalPosition).ToList())
 				{
 
 					// Only loose items move: buildings, pawns, filth, plants and the rest stay put, so
