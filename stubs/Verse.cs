@@ -219,7 +219,7 @@ namespace Verse
 
 	public static class GenList
 	{
-		public static bool NullOrEmpty<T>(IList<T> list) => list == null || list.Count == 0;
+		public static bool NullOrEmpty<T>(this IList<T> list) => list == null || list.Count == 0;
 	}
 
 	public static class Log

@@ -146,9 +146,9 @@ namespace ConveyorBelt
 			string subfolderPath = this.GetSubfolderPath(base.Rotation);
             // Mask textures are excluded and frames are sorted by name, so file naming sets the
             // animation order.
-            List<Texture2D> allSubTextures = ContentFinder<Texture2D>.GetAllInFolder(subfolderPath).Where((Texture2D a) => !a.name.EndsWith(Graphic_Single.MaskSuffix)).OrderBy((Texture2D a) => a.name).ToList<Texture2D>();
+            List<Texture2D> allSubTextures = ContentFinder<Texture2D>.GetAllInFolder(subfolderPath).Where(a => !a.name.EndsWith(Graphic_Single.MaskSuffix)).OrderBy(a => a.name).ToList();
 
-            if (GenList.NullOrEmpty(allSubTextures))
+            if (allSubTextures.NullOrEmpty())
 			{
 				Log.Error("Collection cannot init: No textures found at path: " + subfolderPath);
 				// With no textures one placeholder frame is still added, keeping aniFrames nonzero

@@ -141,8 +141,8 @@ namespace ConveyorBelt
 		{
 			string subfolderPath = this.GetSubfolderPath(base.Rotation);
             // Frames come from the PT_ direction folders, sorted by name with masks left out.
-            List<Texture2D> allSubTextures = ContentFinder<Texture2D>.GetAllInFolder(subfolderPath).Where((Texture2D a) => !a.name.EndsWith(Graphic_Single.MaskSuffix)).OrderBy((Texture2D a) => a.name).ToList<Texture2D>();
-            if (GenList.NullOrEmpty(allSubTextures))
+            List<Texture2D> allSubTextures = ContentFinder<Texture2D>.GetAllInFolder(subfolderPath).Where(a => !a.name.EndsWith(Graphic_Single.MaskSuffix)).OrderBy(a => a.name).ToList();
+            if (allSubTextures.NullOrEmpty())
 			{
 				Log.Error("Collection cannot init: No textures found at path: " + subfolderPath);
                 // A missing folder still yields one placeholder frame so aniFrames becomes nonzero

@@ -55,7 +55,7 @@ namespace ConveyorBelt_CS
 		{
 			// Occupied only by an item, the kind TryMoveObject carries, so the next belt's own
 			// building does not block and belts chain.
-			return map.thingGrid.ThingsAt(targetPosition).Any((Thing thing) => thing.def.category == ThingCategory.Item);
+			return map.thingGrid.ThingsAt(targetPosition).Any(thing => thing.def.category == ThingCategory.Item);
 		}
 	}
 }
