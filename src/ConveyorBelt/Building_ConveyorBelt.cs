@@ -92,12 +92,12 @@ namespace ConveyorBelt
 
 		private Matrix4x4 SetupMatrix()
 		{
-            float num1 = this.def.graphicData.drawSize.x;
+            float size = this.def.graphicData.drawSize.x;
             Vector3 pos = this.DrawPos + Altitudes.AltIncVect;
             // Square scale from drawSize.x only; y is the vertical axis in RimWorld map space.
-            Vector3 one = new Vector3(num1, 1f, num1);
+            Vector3 scale = new Vector3(size, 1f, size);
 			Matrix4x4 result = default(Matrix4x4);
-			result.SetTRS(pos, Quaternion.identity, one);
+			result.SetTRS(pos, Quaternion.identity, scale);
             return result;
         }
 

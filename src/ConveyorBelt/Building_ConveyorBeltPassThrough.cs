@@ -79,11 +79,11 @@ namespace ConveyorBelt
 
 		private Matrix4x4 SetupMatrix()
 		{
-            float num1 = def.graphicData.drawSize.x;
+            float size = def.graphicData.drawSize.x;
             Vector3 pos = DrawPos + Altitudes.AltIncVect;
-            Vector3 one = new Vector3(num1, 1f, num1);
+            Vector3 scale = new Vector3(size, 1f, size);
 			Matrix4x4 result = default(Matrix4x4);
-			result.SetTRS(pos, Quaternion.identity, one);
+			result.SetTRS(pos, Quaternion.identity, scale);
             return result;
         }
 
@@ -126,15 +126,15 @@ namespace ConveyorBelt
 
 		private IntVec3 GetOriginItemLocation(IntVec3 OriginalPosition, Rot4 facingdirection)
 		{
-			IntVec3 intVec = new IntVec3();
+			IntVec3 origin = new IntVec3();
 
 			// Subtracting the facing vector gives the cell behind; East facing from (7,0,2) gives
 			// (6,0,2).
-			intVec.z += (int)(OriginalPosition.z - facingdirection.AsVector2.y);
-			intVec.y += OriginalPosition.y;
-			intVec.x += (int)(OriginalPosition.x - facingdirection.AsVector2.x);
+			origin.z += (int)(OriginalPosition.z - facingdirection.AsVector2.y);
+			origin.y += OriginalPosition.y;
+			origin.x += (int)(OriginalPosition.x - facingdirection.AsVector2.x);
 
-			return intVec;
+			return origin;
 		}
 
 		private void PreLoadMaterials()

@@ -14,15 +14,15 @@ namespace ConveyorBelt_CS
 
 		public IntVec3 GetTarget(IntVec3 OriginalPosition, Rot4 facingdirection)
         {
-			IntVec3 intVec = new IntVec3();
+			IntVec3 target = new IntVec3();
 
 			// Rot4.AsVector2 gives a unit step, so the target is the adjacent cell; e.g. (10,0,5)
 			// facing East (1,0) gives (11,0,5).
-			intVec.z += (int)(OriginalPosition.z + facingdirection.AsVector2.y);
-			intVec.y += OriginalPosition.y;
-			intVec.x += (int)(OriginalPosition.x + facingdirection.AsVector2.x);
+			target.z += (int)(OriginalPosition.z + facingdirection.AsVector2.y);
+			target.y += OriginalPosition.y;
+			target.x += (int)(OriginalPosition.x + facingdirection.AsVector2.x);
 
-			return intVec;
+			return target;
 		}
 
 		public bool TryMoveObject(IntVec3 OriginalPosition, IntVec3 targetPosition, Map map)
