@@ -271,10 +271,3 @@ namespace Verse.Sound
 		}
 	}
 }
-
-namespace Verse.AI.Group
-{
-	public class Lord
-	{
-	}
-}

@@ -4,7 +4,6 @@ using UnityEngine;
 using Verse;
 using RimWorld;
 using ConveyorBelt_CS;
-using Verse.AI.Group;
 using Verse.Sound;
 
 namespace ConveyorBelt
